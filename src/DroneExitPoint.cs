@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class DroneExitPoint : DroidPoint
+{
+	// Use this for initialization
+	void Start ()
+	{
+		renderer.enabled = false;
+	}
+	
+	// Update is called once per frame
+	void Update ()
+	{
+		
+	}
+}

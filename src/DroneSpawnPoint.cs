@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class DroneSpawnPoint : DroidPoint
+{
+	
+	// Use this for initialization
+	void Start ()
+	{
+		renderer.enabled = false;
+	}
+	
+
+	// Update is called once per frame
+	void Update ()
+	{
+	
+	}
+}
