@@ -125,6 +125,24 @@ public class Carousel : MonoBehaviour {
 		StartCoroutine ("TransitionToSelected");
 	}
 
+	public void Next(){
+		moveBy(1);
+	}
+
+	public void Previous(){
+		moveBy(-1);
+	}
+
+	private void moveBy(int step){
+		if ( _inTransition ){
+			return;
+		}
+		_targetItem = Mathf.Clamp(_selectedItem+step, 0 , (Items.Count-1));
+		if ( _targetItem != _selectedItem ){
+			transitionTo(_targetItem);
+		}
+	}
+
 	IEnumerator FlashLockMessage(){
 		LockedInfo.alpha = 0f;
 		
@@ -149,7 +167,7 @@ public class Carousel : MonoBehaviour {
 		if (_locked) {
 			StartCoroutine("FlashLockMessage");
 		}else{
-			MainMenu.instance.LoadGame();
+			MainMenu.instance.LoadGameOrTutorials();
 		}
 		_buttonPending = false;
 	}

@@ -5,7 +5,7 @@ public class Game : MonoBehaviour {
 
 	public enum eGameState
 	{
-		COUNTDOWN, RUNNING, GAMEOVER
+		COUNTDOWN, RUNNING, GAMEOVER, MENU
 	}
 
 	private const int MaxNumLives = 3;

@@ -7,7 +7,9 @@ public class GameConfig : MonoBehaviour
     {
         OFF,
         GEARVR,
-        CARDBOARD
+        CARDBOARD,
+        MONO,
+        DEMO
     }
 
     public enum eRecord

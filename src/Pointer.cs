@@ -246,7 +246,7 @@ public class Pointer : MonoBehaviour
 				bool enable = true;
 				switch(MainMenuUIManager.instance.GetMenu())
 				{
-					case MainMenuUIManager.eMainMenu.NONE:
+					case MainMenuUIManager.eID.NONE:
 						enable = false;
 						break;
 				}

@@ -371,7 +371,7 @@ public class ShipPhysics : UnityEngine.MonoBehaviour {
 		if(MainMenu.instance) {
 			return 0;
 		}
-		if(GameConfig.instance.StereoMode == GameConfig.StereoModes.MONO) {
+		if(GameConfig.instance.StereoMode == GameConfig.eStereoMode.MONO) {
 			switch(this._inputSteerDir) {
 				case ShipPhysics.eSteerDir.LEFT:
 				return -1;
@@ -481,7 +481,7 @@ public class ShipPhysics : UnityEngine.MonoBehaviour {
 		if(MainMenu.instance) {
 			return false;
 		}
-		if(GameConfig.instance.StereoMode == GameConfig.StereoModes.MONO) {
+		if(GameConfig.instance.StereoMode == GameConfig.eStereoMode.MONO) {
 			var trigger = TrackGenerator.instance.LaneEndAngle * 0.65F;
 			if(this._inputSteerDir == ShipPhysics.eSteerDir.LEFT) {
 				if(this._localBeta >= trigger) {
@@ -511,7 +511,7 @@ public class ShipPhysics : UnityEngine.MonoBehaviour {
 	}
 
 	private bool canChangeLaneDown() {
-		if(GameConfig.instance.StereoMode == GameConfig.StereoModes.MONO) {
+		if(GameConfig.instance.StereoMode == GameConfig.eStereoMode.MONO) {
 			var trigger = TrackGenerator.instance.LaneEndAngle * 0.65F;
 			if(this._inputSteerDir == ShipPhysics.eSteerDir.RIGHT) {
 				if(this._localBeta <= -trigger) {
@@ -627,7 +627,7 @@ public class ShipPhysics : UnityEngine.MonoBehaviour {
 
 		if(!this._isFalling) {
 			if(this.canChangeLaneUp()) {
-				if(GameConfig.instance.StereoMode == GameConfig.StereoModes.MONO) {
+				if(GameConfig.instance.StereoMode == GameConfig.eStereoMode.MONO) {
 					desiredTilt = 0;
 				}
 
@@ -641,7 +641,7 @@ public class ShipPhysics : UnityEngine.MonoBehaviour {
 						this._lane--;
 						this._steerSpeed = 0;
 
-						if(GameConfig.instance.StereoMode == GameConfig.StereoModes.MONO) {
+						if(GameConfig.instance.StereoMode == GameConfig.eStereoMode.MONO) {
 							this._localBeta = TrackGenerator.instance.LaneEndAngle * -0.6f;
 						} else {
 							this._localBeta = 0;
@@ -665,7 +665,7 @@ public class ShipPhysics : UnityEngine.MonoBehaviour {
 					}
 				}
 			} else if((this.canChangeLaneDown())) {
-				if(GameConfig.instance.StereoMode == GameConfig.StereoModes.MONO) {
+				if(GameConfig.instance.StereoMode == GameConfig.eStereoMode.MONO) {
 					desiredTilt = 0;
 				}
 
@@ -679,7 +679,7 @@ public class ShipPhysics : UnityEngine.MonoBehaviour {
 						this._lane++;
 						this._steerSpeed = 0;
 
-						if(GameConfig.instance.StereoMode == GameConfig.StereoModes.MONO) {
+						if(GameConfig.instance.StereoMode == GameConfig.eStereoMode.MONO) {
 							this._localBeta = TrackGenerator.instance.LaneEndAngle * 0.6f;
 						} else {
 							this._localBeta = 0;
@@ -810,7 +810,7 @@ public class ShipPhysics : UnityEngine.MonoBehaviour {
 			// If mid jump, then you're safe.
 			return false;
 		}
-		if(seg.SlowZoneType == TrackFeature.eSlowZoneType.CAGED) {
+		if(seg.SlowZoneType == TrackFeature.eSlowZoneType.SAFE_ZONE) {
 			switch(seg.Side) {
 				case TrackFeature.eSide.CENTRE:
 				if(localBeta < LaneBetaThreshold || localBeta > LaneBetaThreshold2) {
@@ -1184,7 +1184,7 @@ public class ShipPhysics : UnityEngine.MonoBehaviour {
 					this._isInvinsible = false;
 				}
 				this._trackHeight = -5000;
-				if(this.IsInvinsible() && trackFeature.GapType == TrackFeature.eGapType.BOTH) {
+				if(this.IsInvinsible() && trackFeature.GapType == TrackFeature.eGapType.CAN_GO_ON_WITH_INVINCIBILITY) {
 					this._trackHeight = 0;
 				}
 				if(this._alt <= 0 && !dontfall) {

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ScoreScreenObject : MonoBehaviour {
+
+	public InGameUIContext.eID ContextID;
+
+	void Awake()
+	{
+		InGameUIContext.Objects.Add(this);
+	}
+}
