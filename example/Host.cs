@@ -153,7 +153,13 @@ public class Host
         }
         var sky = UnityEngine.Object.FindObjectsOfType<SkyboxTransitionManager>().FirstOrDefault();
         if (sky) sb.AppendLine("skybox: " + sky.SkyboxMatFront.mainTexture.name);
-        sb.AppendLine("sounds: " + string.Join(" ", MasterAudio.Played));
+        var sounds = new StringBuilder();
+        for (int i = 0, n; i < MasterAudio.Played.Count; i += n)
+        {
+            for (n = 1; i + n < MasterAudio.Played.Count && MasterAudio.Played[i + n] == MasterAudio.Played[i]; n++) { }
+            sounds.Append(" " + MasterAudio.Played[i] + (n > 1 ? " x" + n : ""));
+        }
+        sb.AppendLine("sounds:" + sounds);
         MasterAudio.Played.Clear();
         return sb.ToString();
     }

@@ -153,7 +153,7 @@ public static class Scenes
         centre.AddComponent<Rigidbody>().isKinematic = true;
         track.TrackCentre = centre.transform;
         track.SegmentSizeDegrees = 5f;
-        track.CylinderRadius = 100f;
+        track.CylinderRadius = 200f;
         track.LaneSpacing = 10f;
         track.LaneStartAngle = -5f;
         track.LaneEndAngle = 5f;
@@ -399,6 +399,11 @@ public static class Scenes
         var game = Add<Game>("Game", null);
         game.TurboSpeedDropoffCurve = AnimationCurve.EaseInOut(0f, 1f, 1f, 0f);
         game.DroneAttackPeriodSeconds = 20f;
+        game.AwardLifeDistance = 4000f;
+        game.SkyboxUpdateDistance = 1000f;
+        game.MineSpawnPeriodMetres = 1200f;
+        game.MagnetSpawnPeriodMetres = 1400f;
+        game.ShieldSpawnPeriodMetres = 1000f;
         var rig = CameraRig(true);
         var ui = UIRoot();
         var fade = Fade(rig);
