@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class Orb : Pickup {
 
-	public float HooverSpeed = 8f;
-	public float CollectDistance = 5f;
+	public float HooverSpeed = 20f;
+	public float CollectDistance = 20f;
 
 	private bool _hoovering;
 

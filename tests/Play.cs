@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -37,11 +38,11 @@ public sealed class Play : IDisposable
     // look at a button until its look timer presses it (or touch it, in mono)
     public void Tap(string button) => Do(Mono ? new[] { "press " + button, "wait 0.5" } : new[] { "gaze " + button, "wait 2.6" });
 
-    public void WaitFor(Func<bool> done, float seconds)
+    public void WaitFor(Func<bool> done, float seconds, [CallerLineNumber] int line = 0)
     {
         for (float t = 0f; !done(); t += 0.1f)
         {
-            Assert.True(t < seconds, "timed out");
+            Assert.True(t < seconds, "timed out waiting at line " + line);
             Do("wait 0.1");
         }
     }

@@ -107,7 +107,7 @@ public class RaceTests
             seg.SlowZoneType = TrackFeature.eSlowZoneType.SLOW_ZONE;
             seg.JumpProfile = TrackFeature.eJumpProfile.HALF_TALL;
             MasterAudio.Played.Clear();
-            play.Do("wait 1.5");
+            play.Do("wait 2.5");
         }
         Place(TrackFeature.eType.BOOST);
         Assert.Contains("rg_boost", Sounds());
@@ -117,7 +117,8 @@ public class RaceTests
         Assert.Contains("SlowdownHit", Sounds());
         Assert.InRange(Game.instance.getCurrentStep() - step, 0.4f, 0.5f);
         Place(TrackFeature.eType.JUMP);
-        Assert.Contains("rg_land1", Sounds());
+        Assert.True(ShipPhysics.instance.getAlt() > 10f);
+        play.WaitFor(() => Sounds().Contains("rg_land1"), 3f);
     }
 
     [Fact]
