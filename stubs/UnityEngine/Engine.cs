@@ -17,7 +17,6 @@ namespace UnityEngine
         public static float time, deltaTime, unscaledDeltaTime, realtimeSinceStartup;
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
-        public static int frameCount;
     }
 
     public enum KeyCode { None, Return, Escape, Space }

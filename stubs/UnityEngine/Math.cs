@@ -15,7 +15,7 @@ public struct Vector3
 {
     public float x, y, z;
     public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-    public static Vector3 zero => new(0, 0, 0); public static Vector3 one => new(1, 1, 1); public static Vector3 up => new(0, 1, 0); public static Vector3 down => new(0, -1, 0);
+    public static Vector3 zero => new(0, 0, 0); public static Vector3 one => new(1, 1, 1); public static Vector3 up => new(0, 1, 0);
     public static Vector3 left => new(-1, 0, 0); public static Vector3 right => new(1, 0, 0); public static Vector3 forward => new(0, 0, 1); public static Vector3 back => new(0, 0, -1);
 
     public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -38,12 +38,6 @@ public struct Vector3
     public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
     public static Vector3 Cross(Vector3 a, Vector3 b) => new(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
     public static Vector3 Scale(Vector3 a, Vector3 b) => new(a.x * b.x, a.y * b.y, a.z * b.z);
-    public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDelta)
-    {
-        Vector3 d = target - current;
-        float sq = d.sqrMagnitude;
-        return sq == 0 || (maxDelta >= 0 && sq <= maxDelta * maxDelta) ? target : current + d / MathF.Sqrt(sq) * maxDelta;
-    }
     public override string ToString() => Invariant($"({x:F1}, {y:F1}, {z:F1})");
 }
 
@@ -96,7 +90,6 @@ public struct Quaternion
 
     public static Quaternion Inverse(Quaternion q) { float n = Dot(q, q); return n > 0 ? new(-q.x / n, -q.y / n, -q.z / n, q.w / n) : q; }
     public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-    public static float Angle(Quaternion a, Quaternion b) { float d = MathF.Min(MathF.Abs(Dot(a, b)), 1); return d > 0.999999f ? 0 : MathF.Acos(d) * 2 * Mathf.Rad2Deg; }
     static Quaternion Mix(Quaternion a, Quaternion b, float r, float s)
     {
         Quaternion q = new(a.x * r + b.x * s, a.y * r + b.y * s, a.z * r + b.z * s, a.w * r + b.w * s);
@@ -104,14 +97,6 @@ public struct Quaternion
         return n > 1e-9f ? new(q.x / n, q.y / n, q.z / n, q.w / n) : identity;
     }
     public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { t = Mathf.Clamp01(t); return Mix(a, b, 1 - t, Dot(a, b) < 0 ? -t : t); }
-    public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-    {
-        t = Mathf.Clamp01(t);
-        float d = MathF.Abs(Dot(a, b));
-        if (d > 0.9995f) return Lerp(a, b, t);
-        float th = MathF.Acos(d), sn = MathF.Sin(th);
-        return Mix(a, b, MathF.Sin((1 - t) * th) / sn, MathF.Sign(Dot(a, b)) * MathF.Sin(t * th) / sn);
-    }
 
     public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
     public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
@@ -133,7 +118,7 @@ public struct Quaternion
 
 public static class Mathf
 {
-    public const float PI = MathF.PI, Deg2Rad = PI * 2 / 360, Rad2Deg = 1 / Deg2Rad, Epsilon = float.Epsilon, Infinity = float.PositiveInfinity;
+    public const float PI = MathF.PI, Deg2Rad = PI * 2 / 360, Rad2Deg = 1 / Deg2Rad, Infinity = float.PositiveInfinity;
     public static float Abs(float f) => MathF.Abs(f);
     public static int Abs(int i) => Math.Abs(i);
     public static float Sqrt(float f) => MathF.Sqrt(f);
@@ -144,7 +129,6 @@ public static class Mathf
     public static float Atan2(float y, float x) => MathF.Atan2(y, x);
     public static float Floor(float f) => MathF.Floor(f);
     public static int FloorToInt(float f) => (int)MathF.Floor(f);
-    public static int CeilToInt(float f) => (int)MathF.Ceiling(f);
     public static int RoundToInt(float f) => (int)MathF.Round(f);
     public static float Min(float a, float b) => a < b ? a : b;
     public static int Min(int a, int b) => a < b ? a : b;
@@ -159,7 +143,6 @@ public static class Mathf
     public static float MoveTowards(float current, float target, float maxDelta) => Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
     public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0, length);
     public static float DeltaAngle(float current, float target) { float d = Repeat(target - current, 360); return d > 180 ? d - 360 : d; }
-    public static bool Approximately(float a, float b) => Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8);
 
     public static float PerlinNoise(float x, float y)
     {
@@ -197,9 +180,8 @@ public struct Color
     public float r, g, b, a;
     public Color(float r, float g, float b) : this(r, g, b, 1) { }
     public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-    public static Color white => new(1, 1, 1); public static Color black => new(0, 0, 0); public static Color gray => new(0.5f, 0.5f, 0.5f); public static Color grey => gray;
-    public static Color red => new(1, 0, 0); public static Color green => new(0, 1, 0); public static Color blue => new(0, 0, 1); public static Color yellow => new(1, 0.921568632f, 0.0156862754f);
-    public static Color clear => new(0, 0, 0, 0);
+    public static Color white => new(1, 1, 1); public static Color black => new(0, 0, 0); public static Color gray => new(0.5f, 0.5f, 0.5f);
+    public static Color red => new(1, 0, 0); public static Color green => new(0, 1, 0); public static Color blue => new(0, 0, 1);
     public static Color Lerp(Color a, Color b, float t) { t = Mathf.Clamp01(t); return new(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t); }
     public override string ToString() => Invariant($"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})");
 }
@@ -258,5 +240,4 @@ public class AnimationCurve
         return new(new Keyframe(t0, v0, 0, m), new Keyframe(t1, v1, m, 0));
     }
     public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => t0 == t1 ? new(new Keyframe(t0, v0)) : new(new Keyframe(t0, v0), new Keyframe(t1, v1));
-    public static AnimationCurve Constant(float t0, float t1, float v) => new(new Keyframe(t0, v), new Keyframe(t1, v));
 }

@@ -2,7 +2,6 @@
 // MonoBehaviour): the hierarchy, activation and the calls the scripts make on it. The lifecycle
 // itself runs in PlayerLoop.cs. Written from the scripts' calls, not from Unity's code.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -87,11 +86,6 @@ namespace UnityEngine
             foreach (var c in components) if (c is T t && !c.destroyed) list.Add(t);
             return list.ToArray();
         }
-        public T GetComponentInChildren<T>(bool includeInactive = false) where T : class
-        {
-            var all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : null;
-        }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : class
         {
             var list = new List<T>();
@@ -121,7 +115,6 @@ namespace UnityEngine
         public Renderer renderer => GetComponent<Renderer>();
         public Collider collider => GetComponent<Collider>();
         public Rigidbody rigidbody => GetComponent<Rigidbody>();
-        public Camera camera => GetComponent<Camera>();
     }
 
     public class Component : Object
@@ -135,7 +128,6 @@ namespace UnityEngine
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T GetComponent<T>() where T : class => gameObject.GetComponent<T>();
         public T[] GetComponents<T>() where T : class => gameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) where T : class => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : class => gameObject.GetComponentsInChildren<T>(includeInactive);
         public void SendMessage(string methodName) => gameObject.SendMessage(methodName);
         public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObject.SendMessage(methodName, value, options);
@@ -143,10 +135,9 @@ namespace UnityEngine
         public Renderer renderer => gameObject.renderer;
         public Collider collider => gameObject.collider;
         public Rigidbody rigidbody => gameObject.rigidbody;
-        public Camera camera => gameObject.camera;
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [NonSerialized] internal Transform _parent;
         [NonSerialized] internal readonly List<Transform> children = new List<Transform>();
@@ -156,9 +147,6 @@ namespace UnityEngine
 
         public Transform parent { get => _parent; set => SetParent(value); }
         public Transform root => _parent == null ? this : _parent.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {
@@ -218,10 +206,8 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) => PlayerLoop.AddInvoke(this, methodName, time, repeatRate);
         public void CancelInvoke() => PlayerLoop.invokes.RemoveAll(i => i.owner == this);
         public void CancelInvoke(string methodName) => PlayerLoop.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
-        public bool IsInvoking(string methodName) => PlayerLoop.invokes.Exists(i => i.owner == this && i.method == methodName);
         public Coroutine StartCoroutine(string methodName) => PlayerLoop.StartCoroutine(this, methodName);
         public void StopCoroutine(string methodName) => PlayerLoop.coroutines.RemoveAll(c => c.owner == this && c.method == methodName);
-        public void StopAllCoroutines() => PlayerLoop.coroutines.RemoveAll(c => c.owner == this);
         public static void print(object message) => PlayerLoop.Log(message);
     }
 }

@@ -208,7 +208,6 @@ namespace UnityEngine
         public static void Frame(float dt)
         {
             frame++;
-            Time.frameCount = frame;
             Time.unscaledDeltaTime = dt;
             Time.realtimeSinceStartup += dt;
             float start = Time.time, end = start + dt * Time.timeScale;

@@ -43,7 +43,6 @@ namespace UnityEngine
         public int subMeshCount { get => _triangles.Count; set { while (_triangles.Count < value) _triangles.Add(new int[0]); } }
         public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; _triangles.Clear(); }
         public void SetTriangles(int[] triangles, int submesh) { subMeshCount = submesh + 1; _triangles[submesh] = triangles; }
-        public int[] GetTriangles(int submesh) => _triangles[submesh];
         public void RecalculateNormals() { }
         public void RecalculateBounds()
         {
@@ -61,7 +60,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh mesh;
-        public Mesh sharedMesh { get => mesh; set => mesh = value; }
     }
 
     public class Renderer : Component
