@@ -126,6 +126,10 @@ public class Host
             sb.AppendLine("level 2, race: " + InGameUIManager.instance.Getmenu() + (Game.instance.IsPaused() ? " (paused)" : ""));
         foreach (var label in UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => Shown(l) && l.text != ""))
             sb.AppendLine("  " + label.name + ": " + label.text);
+        foreach (var slider in UnityEngine.Object.FindObjectsOfType<UISlider>())
+            sb.AppendLine("  " + slider.name + " slider: " + slider.value.ToString("0.00", CultureInfo.InvariantCulture));
+        foreach (var toggle in UnityEngine.Object.FindObjectsOfType<UIToggle>())
+            sb.AppendLine("  " + toggle.name + ": " + (toggle.value ? "on" : "off"));
         var sprites = UnityEngine.Object.FindObjectsOfType<UISprite>().Where(s => Shown(s) && s.spriteName != "").Select(s => s.spriteName);
         if (sprites.Any()) sb.AppendLine("  sprites: " + string.Join(" ", sprites));
         bool mono = GameConfig.instance.StereoMode == GameConfig.eStereoMode.MONO;
