@@ -20,10 +20,7 @@ public class UISprite : UIWidget
     public string spriteName = "";
 }
 
-public class UITexture : UIWidget
-{
-    public Texture mainTexture;
-}
+public class UITexture : UIWidget { }
 
 public class UIPanel : MonoBehaviour
 {

@@ -29,7 +29,6 @@ namespace UnityEngine
     {
         public bool isKinematic;
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-        public Vector3 position { get => transform.position; set => transform.position = value; }
     }
 
     public class Collider : Component
