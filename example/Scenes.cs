@@ -65,6 +65,7 @@ public static class Scenes
     static AnimationCurve Bump() => new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
 
     // A menu button and its gaze target: a box on the gaze layer, in front of the head at (yaw, pitch).
+    // None stands where the gaze that opened its screen rests (for the pause menu, the look down).
     static LookTimerButton Button(string name, Transform panel, GameObject target, string function, Transform gazeRoot, float yaw, float pitch)
     {
         var button = Add<LookTimerButton>(name, panel);
@@ -308,7 +309,7 @@ public static class Scenes
         recordsScript.HighScoreLabel = Label("HIGH SCORE", recordsPanel);
         recordsScript.LongestRunLabel = Label("LONGEST RUN", recordsPanel);
         recordsScript.MostOrbsLabel = Label("MOST ORBS", recordsPanel);
-        Button("BACK", recordsPanel, records.gameObject, "Back", gazeRoots[(int)MainMenuUIManager.eID.RECORDS], 0f, 15f);
+        Button("BACK", recordsPanel, records.gameObject, "Back", gazeRoots[(int)MainMenuUIManager.eID.RECORDS], 0f, 0f);
 
         var select = Menu(manager, MainMenuUIManager.eID.SHIPSELECT, out var selectPanel);
         Label("Caption", selectPanel, "CHOOSE YOUR SHIP");
@@ -336,8 +337,8 @@ public static class Scenes
         tutorials.BackID = MainMenuUIManager.eID.SHIPSELECT;
         Label("Tip", tutorialsPanel, "STEER BY LOOKING AT WHERE YOU WANT THE SHIP TO GO");
         Label("Tip2", tutorialsPanel, "LOOK DOWN TO PAUSE");
-        Button("CONTINUE", tutorialsPanel, menu.gameObject, "LoadGame", gazeRoots[(int)MainMenuUIManager.eID.TUTORIALS], -7f, 15f);
-        Button("BACK", tutorialsPanel, tutorials.gameObject, "Back", gazeRoots[(int)MainMenuUIManager.eID.TUTORIALS], 7f, 15f);
+        Button("CONTINUE", tutorialsPanel, menu.gameObject, "LoadGame", gazeRoots[(int)MainMenuUIManager.eID.TUTORIALS], -7f, 0f);
+        Button("BACK", tutorialsPanel, tutorials.gameObject, "Back", gazeRoots[(int)MainMenuUIManager.eID.TUTORIALS], 7f, 0f);
 
         var tips = Menu(manager, MainMenuUIManager.eID.TUTORIALSMAIN, out var tipsPanel);
         var tipsCarousel = Add<GenericCarousel>("Tips", tipsPanel);
@@ -354,7 +355,7 @@ public static class Scenes
             page.EventObject = tipsCarousel.gameObject;
             tipsCarousel.Items.Add(page);
         }
-        Button("BACK", tipsPanel, tips.gameObject, "Back", gazeRoots[(int)MainMenuUIManager.eID.TUTORIALSMAIN], 0f, 15f);
+        Button("BACK", tipsPanel, tips.gameObject, "Back", gazeRoots[(int)MainMenuUIManager.eID.TUTORIALSMAIN], 0f, 0f);
 
         Fade(rig);
     }
@@ -478,7 +479,7 @@ public static class Scenes
         var pauseGaze = gazeRoots[(int)InGameUIManager.eInGameUIMenu.PAUSE];
         string[] pauses = { "CONTINUE", "RESTART", "EXIT", "RECALIBRATE" };
         for (int i = 0; i < pauses.Length; i++)
-            Button(pauses[i], pausePanel, pause.gameObject, pauses[i][0] + pauses[i].Substring(1).ToLowerInvariant(), pauseGaze, 0f, 40f + 12f * i);
+            Button(pauses[i], pausePanel, pause.gameObject, pauses[i][0] + pauses[i].Substring(1).ToLowerInvariant(), pauseGaze, 0f, -12f * i);
 
         var track = Track();
         Add<PickupManager>("PickupManager", null);

@@ -54,7 +54,7 @@ public class MeteorShowerController : MonoBehaviour {
 		seg.Explode();
 		MasterAudio.PlaySound3DAtTransformAndForget("blastDeep", seg.transform);
 		Explosion e = CloneTool.Clone(ExplodePrefab, seg.getGapSeg().transform);
-		e.transform.localPosition = Vector3.zero;
+		e.transform.position = seg.Debris.transform.position;
 		Destroy(e.gameObject, ExplosionLifeTime);
 	}
 

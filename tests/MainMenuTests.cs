@@ -75,6 +75,7 @@ public class MainMenuTests
         first.ToMenu();
         first.Tap("PLAY");
         first.Tap("SELECT");
+        first.Do("wait 3");
         Assert.Contains("main menu: TUTORIALS", first.Show());
         first.Tap("CONTINUE");
         first.Do("wait 1");
@@ -114,6 +115,7 @@ public class MainMenuTests
         {
             play.ToMenu();
             play.Tap("RECORDS");
+            play.Do("wait 3");
             Assert.Contains("HIGH SCORE: NOT SET", play.Show());
         }
         using (var play = new Play(prefs: Play.PrefsWith("HighestScore=1234", "LongestRun=567", "MostOrbs=89")))

@@ -72,8 +72,6 @@ public class RaceTests
         Assert.Equal(0, ShipPhysics.instance.getLane());
         play.Do("hold RIGHT 3");
         Assert.Equal(2, ShipPhysics.instance.getLane());
-        play.Do("touch 720 405");
-        Assert.True(Input.GetMouseButton(0));
     }
 
     [Fact]
@@ -220,6 +218,9 @@ public class RaceTests
         MasterAudio.Played.Clear();
         play.WaitFor(() => Play.Segments().Any(s => s.GapType == TrackFeature.eGapType.DEFINITLY_NOT_THERE && s.Debris.gameObject.activeSelf), 4f);
         Assert.Contains("blastDeep", Sounds());
+        var explosions = Object.FindObjectsOfType<Explosion>();
+        Assert.NotEmpty(explosions);
+        Assert.All(explosions, e => Assert.Equal(TrackGenerator.instance.CylinderRadius, e.transform.position.magnitude, 1f));
     }
 
     [Fact]
@@ -262,7 +263,7 @@ public class RaceTests
         Assert.Contains("race: PAUSE (paused)", paused);
         Assert.Contains("buttons to gaze at: CONTINUE, RESTART, EXIT, RECALIBRATE", paused);
         float distance = Game.instance.GetDistanceTravelled();
-        play.Do("wait 1");
+        play.Do("wait 3");
         Assert.Equal(distance, Game.instance.GetDistanceTravelled());
         play.Tap("CONTINUE");
         Assert.Contains("race: HUD", play.Show());

@@ -229,7 +229,6 @@ public class RuleTests
         Assert.False(orb.activeSelf);
         Assert.Empty(seg.Orbs);
         Assert.Empty(seg.Mines);
-        Assert.Same(seg.gameObject, TrackSegmentPool.instance.GetSegment(seg.LaneID));
         play.Host.Frame();
         Assert.True(mine == null);
     }

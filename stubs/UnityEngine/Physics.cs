@@ -15,13 +15,11 @@ namespace UnityEngine
         public Vector3 origin;
         public Vector3 direction { get => _direction; set => _direction = value.normalized; }
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; _direction = direction.normalized; }
-        public Vector3 GetPoint(float distance) => origin + _direction * distance;
     }
 
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
         public float distance;
     }
 
@@ -141,7 +139,7 @@ namespace UnityEngine
                 if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 c.Prepare();
                 if (c.Raycast(ray, out float d) && d <= maxDistance && (hitInfo.collider == null || d < hitInfo.distance))
-                    hitInfo = new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) };
+                    hitInfo = new RaycastHit { collider = c, distance = d };
             }
             return hitInfo.collider != null;
         }

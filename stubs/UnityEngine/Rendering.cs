@@ -26,7 +26,6 @@ namespace UnityEngine
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         public void SetFloat(string name, float value) => _properties[name] = value;
-        public float GetFloat(string name) => _properties.TryGetValue(name, out var v) ? (float)v : 0f;
         public void SetColor(string name, Color value) => _properties[name] = value;
         public Color GetColor(string name) => _properties.TryGetValue(name, out var v) ? (Color)v : Color.white;
         public void SetTexture(string name, Texture value) => _properties[name] = value;
