@@ -46,6 +46,9 @@ public class Host
         }
     }
 
+    // the head's yaw that looks at the ship; steering works within Pointer.MaxThetaActive of it
+    public static float ShipYaw() => ShipPhysics.instance.getThetaPreBoost() + 180f - Scenes.HeadYaw;
+
     static float Number(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
     static T Visible<T>(string name) where T : Component =>
@@ -139,7 +142,8 @@ public class Host
         var ship = ShipPhysics.instance;
         string state = ship.IsDead ? "dead" : ship.IsFalling() ? "falling" : "running";
         string model = ship.ShipSelector.Ships.First(m => m.activeSelf).name;
-        sb.AppendLine("ship: " + model + ", lane " + ship.getLane() + ", " + state + (Game.instance && ship.IsInvinsible() ? ", invincible" : ""));
+        sb.AppendLine("ship: " + model + ", lane " + ship.getLane() + ", " + state + (Game.instance && ship.IsInvinsible() ? ", invincible" : "")
+            + (Game.instance ? ", seen at yaw " + ShipYaw().ToString("0", CultureInfo.InvariantCulture) : ""));
         if (Application.loadedLevel == 2 && Game.instance.GameState == Game.eGameState.RUNNING)
         {
             for (int lane = 0; lane < 3; lane++)

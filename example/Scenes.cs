@@ -7,7 +7,7 @@ using UnityEngine;
 
 public static class Scenes
 {
-    public const float HeadYaw = 240f;          // the camera rig faces the track ahead of the ship
+    public const float HeadYaw = 225f;          // the camera rig faces the ship
     public static GameConfig.eStereoMode Mode = GameConfig.eStereoMode.CARDBOARD;
 
     static Transform _prefabs;
@@ -400,11 +400,11 @@ public static class Scenes
         var game = Add<Game>("Game", null);
         game.TurboSpeedDropoffCurve = AnimationCurve.EaseInOut(0f, 1f, 1f, 0f);
         game.DroneAttackPeriodSeconds = 20f;
-        game.AwardLifeDistance = 4000f;
-        game.SkyboxUpdateDistance = 1000f;
-        game.MineSpawnPeriodMetres = 1200f;
-        game.MagnetSpawnPeriodMetres = 1400f;
-        game.ShieldSpawnPeriodMetres = 1000f;
+        game.AwardLifeDistance = 12000f;
+        game.SkyboxUpdateDistance = 3000f;
+        game.MineSpawnPeriodMetres = 3600f;
+        game.MagnetSpawnPeriodMetres = 4200f;
+        game.ShieldSpawnPeriodMetres = 3000f;
         var rig = CameraRig(true);
         var ui = UIRoot();
         var fade = Fade(rig);

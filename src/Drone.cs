@@ -119,7 +119,7 @@ PlaySoundResult _sfx;
 		}
 
 		TimeSinceDroneSpool = Time.time;
-		int dir = Random.Range(0,1);
+		int dir = Random.Range(0,2);
 
 		for (int i=0; i < NumShoots; i++)
 		{

@@ -510,7 +510,7 @@ public class Game : MonoBehaviour {
 	private void awardALife()
 	{
 		_numLifes ++;
-		if(_numLifes < MaxNumLives)
+		if(_numLifes <= MaxNumLives)
 		{
             HUDUIVR.AwardLife();
             HUDUI2D.AwardLife();

@@ -12,7 +12,7 @@ public class GameInput : MonoBehaviour
     public string ThrustAxis = "Horizontal";
     public string PauseButton = "Start";
     public string MenuHorizontal = "Horizontal";
-    public string MenuVertical = "Horizontal";
+    public string MenuVertical = "Vertical";
     
     public bool GetChangeLanesButtonDown()
     {

@@ -73,7 +73,7 @@ public class GenericCarousel : MonoBehaviour {
 			
 			yield return null ;
 			
-			t += dt;
+			t += RealTime.deltaTime;
 		}
 		
 		_currentX = Parent.localPosition.x;

@@ -145,7 +145,7 @@ public class HUD3D : MonoBehaviour
     {
         float theta = ShipPhysics.instance.getThetaPreBoost();
         _theta = Mathf.SmoothDamp(_theta, theta, ref _thetaVel, 0.5f);
-        RotateParent.localRotation = Quaternion.AngleAxis(theta, Vector3.up);
+        RotateParent.localRotation = Quaternion.AngleAxis(_theta, Vector3.up);
 
         if ((Game.instance.GameState == Game.eGameState.RUNNING) && (!Game.instance.IsPaused()))
         {

@@ -141,7 +141,7 @@ public class Pointer : MonoBehaviour
 		{
 			if (MainMenu.instance == null)
 			{
-				ShipPhysics.instance.SetPointerBeta(beta, false || dirTheta<MaxThetaActive);
+				ShipPhysics.instance.SetPointerBeta(beta, false || Mathf.Abs(dirTheta)<MaxThetaActive);
 			}
 
 		}

@@ -736,6 +736,7 @@ public class ShipPhysics : UnityEngine.MonoBehaviour {
 		float localThetaDelta = (this._verticalD / (r * 2 * 3.1415927F)) * 360;
 
 		var prevLocalTheta = this._localTheta;
+		this._localTheta += localThetaDelta;
 
 		float localAltDelta = this.detectTrackHeightDelta();
 
@@ -743,8 +744,6 @@ public class ShipPhysics : UnityEngine.MonoBehaviour {
 			this._forwardsSpeed = 0;
 			this._localTheta = prevLocalTheta;
 		}
-
-		this._localTheta += localThetaDelta;
 
 		// Get the current step:
 		this._thetaTarget = this.getThetaFromStep();

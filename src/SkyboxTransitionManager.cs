@@ -62,7 +62,7 @@ public class SkyboxTransitionManager : MonoBehaviour {
     void Start () {
         if(MainMenu.instance)
         {
-            MainMenuSkybox = Random.Range(0, Skyboxes.Count-1);
+            MainMenuSkybox = Random.Range(0, Skyboxes.Count);
             MainMenuTheta = Random.Range(0f, 360f);
         }
 

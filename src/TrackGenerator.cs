@@ -135,6 +135,7 @@ public class TrackGenerator : MonoBehaviour {
 		_numSegSlots = Mathf.FloorToInt( 360.0f / SegmentSizeDegrees );
 		_currentSeg = 0;
 		_theta = 0;
+		_lastSlot = null;
 		
 		for( int i = 0; i < _numSegSlots; i++ ) {
 			TrackSlot ts = new TrackSlot();
@@ -142,7 +143,6 @@ public class TrackGenerator : MonoBehaviour {
 			_slots.Add( ts );
 			_currentSeg++;
 		}
-		_lastSlot = null;
 	}
 
     public float getSpinSpeed()
@@ -705,7 +705,7 @@ public class TrackGenerator : MonoBehaviour {
 
 	public float getDistanceTravelled()
 	{
-		return ( (float) _theta  / 360.0f ) * CylinderRadius * 2.0f;
+		return ( (float) _theta  / 360.0f ) * CylinderRadius * 2.0f * Mathf.PI;
 	}
 
     void AnimateTrack()

@@ -28,7 +28,7 @@ public class VacuumDisc : MonoBehaviour {
         float theta = 360/(StepsX-1);
 
         int currentStep = 0;
-        for(float s = 0;s <= 360;s+=theta)
+        for(float s = 0;s <= 360 + theta/2;s+=theta)
         {
             Vector3 v = Vector3.forward;
 

@@ -36,6 +36,9 @@ public class RaceTests
         using var play = new Play();
         play.ToRace();
         Assert.All(Play.Segments(), s => Assert.Equal("Warm-up", s.Template.Name));
+        for (int restart = 0; restart < 2; restart++, Game.instance.RestartGame(), play.Do("wait 2"))
+            foreach (var lane in Play.Segments().GroupBy(s => s.LaneID))
+                Assert.Single(lane, s => !(s.LastSeg && s.LastSeg.NextSeg == s));
         var seen = new HashSet<string>();
         for (int i = 0; i < 12; i++)
         {
@@ -60,6 +63,11 @@ public class RaceTests
         Assert.Contains("lane 2, running", play.Show());
         play.Do("look 12 0", "wait 1");
         Assert.True(ShipPhysics.instance.getVerticalAngle() < -11f);
+        foreach (string yaw in new[] { "30", "-30" })
+        {
+            play.Do("look -10 " + yaw, "wait 2");
+            Assert.Equal(2, ShipPhysics.instance.getLane());
+        }
     }
 
     [Fact]
@@ -187,7 +195,7 @@ public class RaceTests
         Assert.NotEqual(TrackFeature.eType.GAP, seg.Type);
         Vector3 at = seg.Shields[0].transform.localPosition;
         float beta = Mathf.Atan2(at.y, at.z) * Mathf.Rad2Deg;
-        play.Do("look " + (-beta) + " 0");
+        play.Do("look " + (-beta) + " " + Host.ShipYaw());
         play.WaitFor(() => PickupManager.instance.GetCurrentPickup() == PickupManager.ePickupType.SHIELD, 8f);
         Assert.True(ShipPhysics.instance.IsInvinsible());
         play.Do("wait 1");
