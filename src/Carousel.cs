@@ -48,7 +48,7 @@ public class Carousel : MonoBehaviour {
 		GameConfig.ShipData s = GameConfig.instance.GetShipData( en );
 
 		if ( highest >= s.ScoreUnlock ) {
-			GameConfig.SelectedShip = (GameConfig.eShipModel)shipid;
+			GameConfig.SelectedShip = en;
 			PlayerPrefs.SetInt("SelectedShip", (int)GameConfig.SelectedShip);
 			PlayerPrefs.Save();
 			LockedInfo.text = string.Empty;

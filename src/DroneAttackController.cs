@@ -71,7 +71,7 @@ public Drone DronePrefab;
 			return;
 		}
 
-		Drone d = (Drone)(CloneTool.Clone(DronePrefab, transform));
+		Drone d = CloneTool.Clone(DronePrefab, transform);
 
 		d.SpawnPoint = (DroneSpawnPoint)getRandomSpawnPoint();
 		d.HoverPoint = (DroneHoverPoint)getRandomHoverPoint();

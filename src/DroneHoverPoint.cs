@@ -15,8 +15,7 @@ float _theta;
 
 	float getAlt()
 	{
-		float alt = AltOffset;
-		return TrackGenerator.instance.CylinderRadius-alt;
+		return TrackGenerator.instance.CylinderRadius-AltOffset;
 	}
 
 	public float GetTheta()

@@ -19,8 +19,7 @@ int _laneid;
 
 float getAlt()
 {
-	float alt = AltOffset;
-	return TrackGenerator.instance.CylinderRadius-alt;
+	return TrackGenerator.instance.CylinderRadius-AltOffset;
 }
 
 void TargetOn()
@@ -100,9 +99,7 @@ public void TargetOff()
 				Laser.StopLaser();
 			}
 
-			Vector3 endp = p;
-
-			Laser.CurrentTarget.position = endp;
+			Laser.CurrentTarget.position = p;
 		}
 	}
 

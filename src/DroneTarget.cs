@@ -20,7 +20,7 @@ void Start()
 			{
 				t = seg.getGapSeg().transform;
 			}
-			Explosion e = ((Explosion)CloneTool.Clone(Laser.ExplodePrefab, t));
+			Explosion e = CloneTool.Clone(Laser.ExplodePrefab, t);
 			e.transform.position = transform.position;
 			e.transform.localRotation = Quaternion.AngleAxis(45, Vector3.left);
 			

@@ -96,9 +96,9 @@ public class FadeBlank : MonoBehaviour {
 		
 		GameObject g = new GameObject();
 		
-		float xincr = widthDegrees / (float)numSubDivisions;
+		float xincr = widthDegrees / numSubDivisions;
 		float x = 0f;
-		float xuvincr = 1f / (float)numSubDivisions;
+		float xuvincr = 1f / numSubDivisions;
 
 		int count=0;
 			

@@ -63,19 +63,19 @@ public class GameOverMenu : MonoBehaviour
         if (latestScore > recordScore)
         {
             isNewRecordScore = true;
-            GameConfig.instance.SetRecord((GameConfig.eRecord.HIGH_SCORE), latestScore);
+            GameConfig.instance.SetRecord(GameConfig.eRecord.HIGH_SCORE, latestScore);
         }
 
         if (latestDistance > recordDistance)
         {
             isNewRecordDistance = true;
-            GameConfig.instance.SetRecord((GameConfig.eRecord.LONGEST_RUN), latestDistance);
+            GameConfig.instance.SetRecord(GameConfig.eRecord.LONGEST_RUN, latestDistance);
         }
 
         if (latestOrbs > recordOrbs)
         {
             isNewRecordOrbs = true;
-            GameConfig.instance.SetRecord((GameConfig.eRecord.MOST_ORBS), latestOrbs);
+            GameConfig.instance.SetRecord(GameConfig.eRecord.MOST_ORBS, latestOrbs);
         }
 
         ScoreNewRecordLabel.gameObject.SetActive(isNewRecordScore);

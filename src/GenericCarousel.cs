@@ -58,7 +58,6 @@ public class GenericCarousel : MonoBehaviour {
 		_inTransition = true;
 		
 	
-		float dt = RealTime.deltaTime;
 
 		float t=0f;
 		while ( t < SwishPeriod) {

@@ -412,8 +412,7 @@ public class ShipPhysics : UnityEngine.MonoBehaviour {
 			}
 		}
 
-		var raw = UnityEngine.Input.GetAxis("Horizontal");
-		return raw;
+		return UnityEngine.Input.GetAxis("Horizontal");
 	}
 
 	private float getThrustInput() {
@@ -596,11 +595,11 @@ public class ShipPhysics : UnityEngine.MonoBehaviour {
 
 		this._steerSpeed *= 1.0F - steerFriction * UnityEngine.Time.deltaTime;
 
-		float horozontalDelta = this._steerSpeed * UnityEngine.Time.deltaTime * 60 / (2 * 3.1415927F);
+		float horozontalDelta = this._steerSpeed * UnityEngine.Time.deltaTime * 60 / (2 * UnityEngine.Mathf.PI);
 
 		this._horozontalD += horozontalDelta;
 
-		float localBetaDelta = (this._horozontalD / (r * 2 * 3.1415927F)) * 360;
+		float localBetaDelta = (this._horozontalD / (r * 2 * UnityEngine.Mathf.PI)) * 360;
 
 		var prevLocalBeta = this._localBeta;
 
@@ -733,7 +732,7 @@ public class ShipPhysics : UnityEngine.MonoBehaviour {
 		this._verticalD += forwardsDelta;
 
 		// Convert HD to beta
-		float localThetaDelta = (this._verticalD / (r * 2 * 3.1415927F)) * 360;
+		float localThetaDelta = (this._verticalD / (r * 2 * UnityEngine.Mathf.PI)) * 360;
 
 		var prevLocalTheta = this._localTheta;
 		this._localTheta += localThetaDelta;
@@ -1070,8 +1069,7 @@ public class ShipPhysics : UnityEngine.MonoBehaviour {
 
 	public static TrackSegmentRuntime detectSegment(float theta, int lane) {
 		float segf = 0;
-		var seg = TrackGenerator.instance.getTrackFeatureAtPosition(theta, lane, out segf);
-		return seg;
+		return TrackGenerator.instance.getTrackFeatureAtPosition(theta, lane, out segf);
 	}
 
 	public float detectTrackAlt() {
@@ -1265,7 +1263,7 @@ public class ShipPhysics : UnityEngine.MonoBehaviour {
 		if(PickupManager.instance.isShieldActive()) {
 			if(flashF < 0.75F) {
 				UnityEngine.Shader.SetGlobalFloat("_BridgeAlphaOffset", 0.25F);
-			} else if(UnityEngine.Mathf.Sin(this._flashTime * 3.1415927F) > 0) {
+			} else if(UnityEngine.Mathf.Sin(this._flashTime * UnityEngine.Mathf.PI) > 0) {
 				UnityEngine.Shader.SetGlobalFloat("_BridgeAlphaOffset", 0.25F);
 			} else {
 				UnityEngine.Shader.SetGlobalFloat("_BridgeAlphaOffset", 0F);

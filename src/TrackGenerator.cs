@@ -179,18 +179,18 @@ public class TrackGenerator : MonoBehaviour {
 
     private Vector2 createUV(int sl, int sw)
     {
-        return new Vector2(1.0f - ((float) sw / ((float) SegmentSubdivisionsWidth - 1.0f)), ((float) sl / ((float) SegmentSubdivisionsLength - 1.0f)));
+        return new Vector2(1.0f - (sw / (SegmentSubdivisionsWidth - 1.0f)), (sl / (SegmentSubdivisionsLength - 1.0f)));
     }
 
     private Vector3 createVertex(int sl, int sw, float cylinderRadius, int laneid)
     {
-		float lanebeta = StartTrackBeta - (float) laneid * LaneSpacing;
+		float lanebeta = StartTrackBeta - laneid * LaneSpacing;
 		float laneEnd = lanebeta + LaneEndAngle;
 		float laneStart = lanebeta + LaneStartAngle;
-        float x = Mathf.LerpAngle(laneEnd, laneStart, 1.0f - ((float) sw / ((float) SegmentSubdivisionsWidth - 1.0f)));
+        float x = Mathf.LerpAngle(laneEnd, laneStart, 1.0f - (sw / (SegmentSubdivisionsWidth - 1.0f)));
         float segStart = SegmentSizeDegrees * -0.5f;
         float segEnd = SegmentSizeDegrees * 0.5f;
-        float y = Mathf.LerpAngle(segStart, segEnd, (float) sl / ((float) SegmentSubdivisionsLength - 1.0f));
+        float y = Mathf.LerpAngle(segStart, segEnd, sl / (SegmentSubdivisionsLength - 1.0f));
         Vector3 vert = new Vector3(0.0f, 0.0f, cylinderRadius);
         vert = Quaternion.AngleAxis(x, Vector3.left) * vert;
         vert = Quaternion.AngleAxis(y, Vector3.up) * vert;
@@ -648,8 +648,7 @@ public class TrackGenerator : MonoBehaviour {
 		}
 		
         int index = UnityEngine.Random.Range(firstIndex, weighted.Count);
-        TrackSectionTemplate template = weighted[index];
-		return template;
+        return weighted[index];
     }
 
 	private TrackSectionTemplate getCurrentTemplate(int segid)
@@ -722,8 +721,8 @@ public class TrackGenerator : MonoBehaviour {
         TrackCentre.rigidbody.rotation = Quaternion.AngleAxis((float)(_theta % 360), Vector3.up);
 
 
-        double dt = Mathf.Abs((float) _theta) / SegmentSizeDegrees;
-        _currentSeg = _numSegSlots + Mathf.FloorToInt((float) dt);
+        float dt = Mathf.Abs((float) _theta) / SegmentSizeDegrees;
+        _currentSeg = _numSegSlots + Mathf.FloorToInt(dt);
 
 
         //time-to-shift-new-segment-check
@@ -769,7 +768,7 @@ public class TrackGenerator : MonoBehaviour {
 	{
 		float radius = instance.CylinderRadius;
 		float spacing = instance.LaneSpacing;
-		return radius - spacing + ((float) laneid * spacing);
+		return radius - spacing + (laneid * spacing);
 	}
 
     public void updateTrackGaps( float theta )
