@@ -244,9 +244,9 @@ float _rot;
 		_rot += _spinspeed*Time.deltaTime;
 		SecondaryAnimationObject.localRotation*= Quaternion.AngleAxis(_rot, Vector3.up);
 		
-		float spindvoltop = Mathf.Clamp01(_spinspeed/400f);
+		float spinVolume = Mathf.Clamp01(_spinspeed/400f);
 		
-		_sfx.ActingVariation.AdjustVolume(spindvoltop);
+		_sfx.ActingVariation.AdjustVolume(spinVolume);
 	
 	}
 

@@ -18,7 +18,7 @@ public Drone DronePrefab;
 	private int _numDronesSpawned = 0;
 	private int _numDronesToSpawn = 1;
 
-	private int NumDronesToSpawn = 1;
+	private int _numDronesNextSwarm = 1;
 	public float DroneSpawnPeriod = 1.0f;
 
 	public void Stop()
@@ -36,7 +36,7 @@ public Drone DronePrefab;
 	public void Restart()
 	{
 		Stop();
-		NumDronesToSpawn = 1;
+		_numDronesNextSwarm = 1;
 		InvokeRepeating("SwarmDrones", Game.instance.DroneAttackInitialDelaySeconds, Game.instance.DroneAttackPeriodSeconds);
 	}
 
@@ -46,9 +46,9 @@ public Drone DronePrefab;
 		{
 			if (ShipPhysics.instance.AreAttacksAllowed())
 			{
-				TrySpawn(NumDronesToSpawn);
-				NumDronesToSpawn +=1;
-				NumDronesToSpawn = Mathf.Clamp(NumDronesToSpawn, 1, 3);
+				TrySpawn(_numDronesNextSwarm);
+				_numDronesNextSwarm +=1;
+				_numDronesNextSwarm = Mathf.Clamp(_numDronesNextSwarm, 1, 3);
 			}
 		}
 	}

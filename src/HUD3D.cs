@@ -43,7 +43,7 @@ public class HUD3D : MonoBehaviour
         var verts = new List<Vector3>();
         var uvs = new List<Vector2>();
 
-        GameObject gameObject = new GameObject();
+        GameObject go = new GameObject();
 
         float angleStep = widthDegrees / NumSubDivisions;
 
@@ -86,10 +86,10 @@ public class HUD3D : MonoBehaviour
         var vertArray = verts.ToArray();
         var uvArray = uvs.ToArray();
 
-        gameObject.isStatic = false;
-        gameObject.name = "HUD";
-        gameObject.layer = LayerMask.NameToLayer("HUD");
-        gameObject.SetActive(true);
+        go.isStatic = false;
+        go.name = "HUD";
+        go.layer = LayerMask.NameToLayer("HUD");
+        go.SetActive(true);
 
         Mesh mesh = new Mesh();
         mesh.name = "HUD";
@@ -99,11 +99,11 @@ public class HUD3D : MonoBehaviour
         mesh.uv = uvArray;
         mesh.SetTriangles(triArray, 0);
 
-        gameObject.AddComponent("MeshFilter");
-        gameObject.AddComponent("MeshRenderer");
+        go.AddComponent("MeshFilter");
+        go.AddComponent("MeshRenderer");
 
-        MeshFilter mf = gameObject.GetComponent<MeshFilter>();
-        MeshRenderer mr = gameObject.GetComponent<MeshRenderer>();
+        MeshFilter mf = go.GetComponent<MeshFilter>();
+        MeshRenderer mr = go.GetComponent<MeshRenderer>();
 
         mr.castShadows = false;
         mr.receiveShadows = true;
@@ -114,7 +114,7 @@ public class HUD3D : MonoBehaviour
 
         mr.sharedMaterial = mat;
 
-        return gameObject;
+        return go;
     }
 
     private void generateGeometry()

@@ -25,8 +25,8 @@ public class InventoryIcon : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		CornerParentOpen.SetActive (false);
-		foreach (UISprite i in CornersClosed) {
-			_initPos.Add(i.transform.localPosition);		
+		foreach (UISprite s in CornersClosed) {
+			_initPos.Add(s.transform.localPosition);		
 		}
 	}
 	

@@ -12,12 +12,11 @@ public class Pulse : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		float drip = 1f;
+		float growLerp = 1f;
 
 		float f = (Mathf.Sin (RealTime.time * Mathf.PI * Frequency) + 1) / 2f;
 
-		Vector3 x = Vector3.Lerp (Vector3.one, new Vector3 (GrowSize, GrowSize, GrowSize), drip * f);
-		transform.localScale = x;
+		transform.localScale = Vector3.Lerp (Vector3.one, new Vector3 (GrowSize, GrowSize, GrowSize), growLerp * f);
 
 	}
 }

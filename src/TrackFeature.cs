@@ -174,7 +174,7 @@ public class TrackFeature
 
     const float jumpEffectOffset = 0.25f;
 
-    private void ConfigSegmentGeometryBridge(TrackSegmentRuntime segment, SegmentInfo gatedata, eSide side)
+    private void ConfigSegmentGeometryBridge(TrackSegmentRuntime segment, SegmentInfo bridgedata, eSide side)
     {
         segment.Type = eType.BRIDGE;
         Material mat = TrackGenerator.instance.BridgeMatLeft; 
@@ -199,14 +199,14 @@ public class TrackFeature
         segment.gameObject.SetActive(true);
     }
 
-    private void ConfigSegmentGeometrySlowZone(TrackSegmentRuntime segment, SegmentInfo gatedata, eSide side)
+    private void ConfigSegmentGeometrySlowZone(TrackSegmentRuntime segment, SegmentInfo slowzonedata, eSide side)
     {
         segment.Type = eType.SLOWZONE;
-        segment.SlowZoneType = gatedata.Parent.SlowZoneType;
+        segment.SlowZoneType = slowzonedata.Parent.SlowZoneType;
         Material mat = TrackGenerator.instance.SafeZoneMatLeft;
 
 
-        if (gatedata.Parent.SlowZoneType == eSlowZoneType.SAFE_ZONE)
+        if (slowzonedata.Parent.SlowZoneType == eSlowZoneType.SAFE_ZONE)
         {
             switch (side)
             {
