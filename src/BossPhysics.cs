@@ -34,7 +34,7 @@ public class BossPhysics : MonoBehaviour {
 		_active = false;
 		CancelInvoke();
 		_laserOn = false;
-		Laser.StopLaser();
+		Laser.StopLaserFire();
 		Boss.gameObject.SetActive(false);
 	}
 
@@ -68,7 +68,7 @@ public class BossPhysics : MonoBehaviour {
 	private void laserOff()
 	{
 		_laserOn = false;
-		Laser.StopLaser();
+		Laser.StopLaserFire();
 		Invoke("laserOn", Game.instance ? Game.instance.BossLaserTimeOff : MainMenu.instance.BossLaserTimeOff);
 	}
 

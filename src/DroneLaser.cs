@@ -96,7 +96,7 @@ public void TargetOff()
 			}else
 			if (!on)
 			{
-				Laser.StopLaser();
+				Laser.StopLaserFire();
 			}
 
 			Laser.CurrentTarget.position = p;

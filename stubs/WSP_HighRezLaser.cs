@@ -7,5 +7,5 @@ public class WSP_HighRezLaser : MonoBehaviour
     public bool LaserFiring;
     public Transform CurrentTarget;
     public void FireLaser() => LaserFiring = true;
-    public void StopLaser() => LaserFiring = false;
+    public void StopLaserFire() => LaserFiring = false;
 }
