@@ -83,7 +83,7 @@ public class Host
                 Input.SetTouch(false);
                 break;
             case "key":
-                Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true));
+                Input.PressKey(Enum.Parse<KeyCode>(w[1], true));
                 Frame();
                 break;
             case "touch":
@@ -150,10 +150,7 @@ public class Host
             {
                 var ahead = new StringBuilder();
                 for (int k = 0; k < 12; k++)
-                {
-                    float f;
-                    ahead.Append(Symbol(TrackGenerator.instance.getTrackFeatureAtPosition(ship.getThetaPreBoost() + k * TrackGenerator.instance.SegmentSizeDegrees, lane, out f)));
-                }
+                    ahead.Append(Symbol(TrackGenerator.instance.getTrackFeatureAtPosition(ship.getThetaPreBoost() + k * TrackGenerator.instance.SegmentSizeDegrees, lane, out _)));
                 sb.AppendLine("  lane " + lane + " ahead: " + ahead + (lane == ship.getLane() ? "  <- ship" : ""));
             }
             sb.AppendLine("  section " + ship.getCurrentTemplate()?.Name + ", boss laser " + (BossPhysics.instance.Laser.LaserFiring ? "on" : "off")

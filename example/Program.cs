@@ -11,7 +11,7 @@ public static class Program
         int seed = 1;
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
-            if (args[i] == "--mode") mode = (GameConfig.eStereoMode)Enum.Parse(typeof(GameConfig.eStereoMode), args[i + 1], true);
+            if (args[i] == "--mode") mode = Enum.Parse<GameConfig.eStereoMode>(args[i + 1], true);
             else if (args[i] == "--prefs") prefs = args[i + 1];
             else if (args[i] == "--seed") seed = int.Parse(args[i + 1]);
         }

@@ -271,7 +271,8 @@ public static class Scenes
 
         var manager = Add<MainMenuUIManager>("MainMenuUI", ui);
 
-        var intro = Menu(manager, MainMenuUIManager.eID.INTRO, out var introPanel).ParentPanel.gameObject.AddComponent<MainMenuIntro>();
+        Menu(manager, MainMenuUIManager.eID.INTRO, out var introPanel);
+        var intro = introPanel.gameObject.AddComponent<MainMenuIntro>();
         intro.Intro1 = Add<UITexture>("Studio logo", introPanel);
         intro.Intro2 = Add<UITexture>("Game logo", introPanel);
 

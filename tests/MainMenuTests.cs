@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The main menu's jobs, played through the start.
+// The main menu, played through the start.
 public class MainMenuTests
 {
     [Fact]

@@ -62,8 +62,7 @@ public sealed class Play : IDisposable
 
     public static TrackSegmentRuntime Ahead(float degrees, int lane)
     {
-        float f;
-        return TrackGenerator.instance.getTrackFeatureAtPosition(ShipPhysics.instance.getThetaPreBoost() + degrees, lane, out f);
+        return TrackGenerator.instance.getTrackFeatureAtPosition(ShipPhysics.instance.getThetaPreBoost() + degrees, lane, out _);
     }
 
     public static TrackSegmentRuntime[] Segments() => UnityEngine.Object.FindObjectsOfType<TrackSegmentRuntime>();

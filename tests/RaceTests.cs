@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The race's jobs, played through the start.
+// The race, played through the start.
 public class RaceTests
 {
     static string Sounds() => string.Join(" ", MasterAudio.Played);
@@ -89,7 +89,7 @@ public class RaceTests
         play.ToRace();
         play.Do("look -10 0", "wait 4");
         Assert.False(ShipPhysics.instance.IsInvinsible());
-        for (int k = 2; k <= 6; k++) Play.Ahead(k * 5f, 0).Explode();
+        for (int k = 2; k <= 6; k++) Play.Ahead(k * TrackGenerator.instance.SegmentSizeDegrees, 0).Explode();
         play.WaitFor(() => ShipPhysics.instance.IsFalling(), 3f);
         Assert.Contains("lane 0, falling", play.Show());
         play.WaitFor(() => !ShipPhysics.instance.IsFalling(), 4f);

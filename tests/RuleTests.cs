@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The rules the jobs rest on, each through the game's own code in the scenes the start builds.
+// The rules the game rests on, each through the game's own code in the scenes the start builds.
 public class RuleTests
 {
     static TrackSegmentRuntime Segment(TrackFeature.eSide side)
@@ -69,12 +69,12 @@ public class RuleTests
         using var play = new Play();
         play.ToRace();
         Assert.True(ShipPhysics.instance.IsInvinsible());
-        for (int k = 2; k <= 4; k++) Play.Ahead(k * 5f, 1).Type = TrackFeature.eType.GAP;
+        for (int k = 2; k <= 4; k++) Play.Ahead(k * TrackGenerator.instance.SegmentSizeDegrees, 1).Type = TrackFeature.eType.GAP;
         play.Do("wait 0.8");
         Assert.False(ShipPhysics.instance.IsFalling());
         for (int k = 2; k <= 4; k++)
         {
-            var seg = Play.Ahead(k * 5f, 1);
+            var seg = Play.Ahead(k * TrackGenerator.instance.SegmentSizeDegrees, 1);
             seg.Type = TrackFeature.eType.GAP;
             seg.GapType = TrackFeature.eGapType.DEFINITLY_NOT_THERE;
         }
@@ -86,7 +86,7 @@ public class RuleTests
     {
         using var play = new Play();
         play.ToRace();
-        for (int k = -2; k <= 8; k++) Play.Ahead(k * 5f, 0).Type = TrackFeature.eType.GAP;
+        for (int k = -2; k <= 8; k++) Play.Ahead(k * TrackGenerator.instance.SegmentSizeDegrees, 0).Type = TrackFeature.eType.GAP;
         play.Do("look -10 0", "wait 0.5");
         Assert.Equal(1, ShipPhysics.instance.getLane());
         play.Do("wait 1.5");
@@ -186,7 +186,7 @@ public class RuleTests
         PickupManager.instance.Collect(PickupManager.ePickupType.MAGNET);
         play.Do("wait 7.5");
         Assert.InRange(PickupManager.instance.getMagnetAmount(), 0.45f, 0.55f);
-        var orb = Enumerable.Range(1, 30).SelectMany(k => new[] { Play.Ahead(k * 5f, 0), Play.Ahead(k * 5f, 2) }).First(s => s.Orbs.Count > 0).Orbs[0];
+        var orb = Enumerable.Range(1, 30).SelectMany(k => new[] { Play.Ahead(k * TrackGenerator.instance.SegmentSizeDegrees, 0), Play.Ahead(k * TrackGenerator.instance.SegmentSizeDegrees, 2) }).First(s => s.Orbs.Count > 0).Orbs[0];
         int orbs = Game.instance.GetOrbsCollected();
         play.WaitFor(() => !orb.activeSelf, 6f);
         Assert.True(Game.instance.GetOrbsCollected() > orbs);

@@ -80,7 +80,10 @@ namespace UnityEngine
             _values = new Dictionary<string, string>();
             if (File.Exists(path))
                 foreach (var line in File.ReadAllLines(path))
-                    if (line.IndexOf('=') > 0) _values[line.Substring(0, line.IndexOf('='))] = line.Substring(line.IndexOf('=') + 1);
+                {
+                    int eq = line.IndexOf('=');
+                    if (eq > 0) _values[line.Substring(0, eq)] = line.Substring(eq + 1);
+                }
             return _values;
         }
 

@@ -193,12 +193,7 @@ public static class Random
 
 public struct Matrix4x4
 {
-    public float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
-    public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
-    {
-        Vector3 a = q * Vector3.right * s.x, b = q * Vector3.up * s.y, c = q * Vector3.forward * s.z;
-        return new() { m00 = a.x, m10 = a.y, m20 = a.z, m01 = b.x, m11 = b.y, m21 = b.z, m02 = c.x, m12 = c.y, m22 = c.z, m03 = pos.x, m13 = pos.y, m23 = pos.z, m33 = 1 };
-    }
+    public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) => new Matrix4x4(); // nothing draws with it
 }
 
 public struct Keyframe
@@ -210,13 +205,8 @@ public struct Keyframe
 
 public class AnimationCurve
 {
-    Keyframe[] k = new Keyframe[0];
-    public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-    public Keyframe[] keys
-    {
-        get => (Keyframe[])k.Clone();
-        set { k = (Keyframe[])(value ?? new Keyframe[0]).Clone(); Array.Sort(k, (p, q) => p.time.CompareTo(q.time)); }
-    }
+    Keyframe[] k;
+    public AnimationCurve(params Keyframe[] keys) { k = (Keyframe[])keys.Clone(); Array.Sort(k, (p, q) => p.time.CompareTo(q.time)); }
     public float Evaluate(float time)
     {
         int n = k.Length, i = 1;

@@ -94,7 +94,7 @@ namespace UnityEngine
             Vector3 delta = worldCenter - ray.origin;
             for (int i = 0; i < 3; i++)
             {
-                float e = Vector3.Dot(axes[i], delta), f = Vector3.Dot(axes[i], ray.direction), ext = i == 0 ? extents.x : i == 1 ? extents.y : extents.z;
+                float e = Vector3.Dot(axes[i], delta), f = Vector3.Dot(axes[i], ray.direction), ext = Get(extents, i);
                 if (Mathf.Abs(f) < 1e-6f)
                 {
                     if (Mathf.Abs(e) > ext) return false;

@@ -21,8 +21,7 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
-        public Shader shader;
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         public void SetFloat(string name, float value) => _properties[name] = value;
