@@ -112,7 +112,7 @@ namespace UnityEngine
             if (loading || mb.destroyed) return;
             bool active = mb.gameObject.activeInHierarchy;
             if (active && !mb.awoken) { mb.awoken = true; Call(mb, "Awake"); }
-            bool enable = active && mb.enabled;
+            bool enable = active && mb.enabled && mb.gameObject.activeInHierarchy && !mb.destroyed;
             if (enable && !mb.onEnabled) { mb.onEnabled = true; Call(mb, "OnEnable"); }
             else if (!enable && mb.onEnabled) { mb.onEnabled = false; Call(mb, "OnDisable"); }
             if (!mb.gameObject.activeInHierarchy) coroutines.RemoveAll(r => r.owner == mb);
